@@ -63,7 +63,7 @@ public class BacklogManager : MonoBehaviour
                 {
                     chat.RebuildFromBacklog(evt);
 
-                    if (evt.type == ChatEventType.Message)
+                    if (evt.type == ChatEventType.Text)
                         lastPrintedRealText = evt.content;
 
                     if (evt.type == ChatEventType.Photo || evt.type == ChatEventType.Camera)

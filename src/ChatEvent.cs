@@ -65,3 +65,19 @@ public struct ChatEvent {
         };
     }
 }
+
+public enum ChatEventType
+{
+    Text,
+    Flag,
+    Photo,
+    Camera,
+    Dayskip
+}
+
+public enum ChatSpeaker
+{
+    MC,
+    Contact,
+    System
+}

@@ -23,7 +23,7 @@ public class EndingItem : MonoBehaviour
         def = definition;
 
         // The supporter check comes first, so an exclusive ending stays hidden even when unlocked.
-        if (definition.patreonExclusive && !ServerLocator.Instance.patronEndings)
+        if (definition.patreonExclusive && !ServerLocator.Instance.PatreonMode)
         {
             endingImage.sprite = LockedEndingSprite;
             patreonMark.SetActive(true);

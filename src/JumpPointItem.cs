@@ -30,7 +30,7 @@ public class JumpPointItem : MonoBehaviour
 
         // Patreon-locked entries return before the listener step, so they stay without the handler
         // and non-interactable.
-        if (patreonLocked && !ServerLocator.Instance.D83J3K3o)
+        if (patreonLocked && !ServerLocator.Instance.PatreonMode)
         {
             ApplyPatreonLocked();
             return;

@@ -49,7 +49,7 @@ public class ProgNodeView : MonoBehaviour
         ApplyEndingVisualIfNeeded();
 
         // A node gated this way skips ApplyState, so its cover stays on regardless of isUnlocked.
-        if (node.isPatreonOnly && !ServerLocator.Instance.D83J3K3o)
+        if (node.isPatreonOnly && !ServerLocator.Instance.PatreonMode)
         {
             ApplyPatreonLocked();
             return;

@@ -28,3 +28,12 @@ public class PatreonProgressNode
     public string nodeId;
     public bool isPatreonOnly;
 }
+
+public enum FlowDirection
+{
+    Down,
+    Left,
+    Right,
+    DownLeft,
+    DownRight
+}

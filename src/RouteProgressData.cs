@@ -50,7 +50,7 @@ public class RouteProgressData
                     unlocked = j.unlocked,
                     storyStateJson = j.storyStateJson,
                     backlogChats = j.backlogChats.Select(b =>
-                        new BacklogManager.BacklogChatSave
+                        new BacklogChatSave
                         {
                             chatId = b.chatId,
                             lines = new List<string>(b.lines)
@@ -81,7 +81,7 @@ public class RouteProgressData
             {
                 jump.unlocked = false;
                 jump.storyStateJson = null;
-                jump.backlogChats = new List<BacklogManager.BacklogChatSave>();
+                jump.backlogChats = new List<BacklogChatSave>();
             }
         }
 
@@ -103,7 +103,7 @@ public class RouteProgressData
                 {
                     jump.unlocked = true;
                     jump.storyStateJson = savedJump.storyStateJson;
-                    jump.backlogChats = savedJump.backlogChats.Select(b => new BacklogManager.BacklogChatSave
+                    jump.backlogChats = savedJump.backlogChats.Select(b => new BacklogChatSave
                     {
                         chatId = b.chatId,
                         lines = new List<string>(b.lines)
