@@ -251,6 +251,11 @@ public class ChatManager : MonoBehaviour
         {
             currentStitch = currentStory.state.currentPathString;
         }
+        else if (currentStory.currentChoices.Count == 0)
+        {
+            // The story has ended and its pointer is gone, so the last stitch visited stands for it.
+            return routeRegistry.GetCurrentRouteProgression().visitedStitches.LastOrDefault();
+        }
         else
         {
             //here we use currentChoise at index 0, as it is local to the passage we are on. Typically, any kind of stitch navigation involving changing HOMEs/chats uses non-choices, 

@@ -62,13 +62,13 @@ Dinner tonight? #sp:speaker
 #chat:mia
 #progress:good.Dinner.dright
 #endingNode:good
-See you at eight! #sp:speaker #ending:good
+See you at eight! #sp:speaker
 -> epilogue
 
 = epilogue
 #chat:sam
 #noJumpPoint:
-Mia looks happy. #sp:speaker
+Mia looks happy. #sp:speaker #ending:good
 -> END
 
 = bad_end

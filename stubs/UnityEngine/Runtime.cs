@@ -120,7 +120,15 @@ namespace UnityEngine
                         BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 methods[key] = info;
             }
-            info?.Invoke(b, null);
+            try
+            {
+                info?.Invoke(b, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in Unity, an exception in a script is logged and the frame goes on.
+                Debug.LogError(e.InnerException);
+            }
         }
 
         /// <summary>Awake (once) then OnEnable for each component, then the children in order.</summary>
@@ -249,7 +257,18 @@ namespace UnityEngine
             while (!c.stopped && c.stack.Count > 0)
             {
                 var top = c.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e);
+                    c.done = true;
+                    return;
+                }
+                if (!more)
                 {
                     c.stack.Pop();
                     continue;
