@@ -187,6 +187,8 @@ public class Commands
             sb.Append(" \"").Append(text.text.Trim().Replace("\n", " ")).Append('"');
         if (go.TryGetComponent(out Image image) && image.enabled && image.sprite != null)
             sb.Append(" [").Append(image.sprite.name).Append(']');
+        if (image != null && image.enabled && image.color != Color.white)
+            sb.Append(' ').Append(image.color);
         if (go.TryGetComponent(out Toggle toggle))
             sb.Append(toggle.isOn ? " (on)" : " (off)");
         if (go.TryGetComponent(out Slider slider))
