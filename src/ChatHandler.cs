@@ -552,7 +552,8 @@ public class ChatHandler : MonoBehaviour
         scrollRect.enabled = true;
 
         // Leave input event in Idle
-        PrintText(ChatEvent.Text(ChatId, line, ChatSpeaker.MC));
+        currentEvent = ChatEvent.Text(ChatId, line, ChatSpeaker.MC);
+        PrintText(currentEvent);
     }
 
     public void SetPendingChoices(List<Choice> choices)
@@ -625,6 +626,9 @@ public class ChatHandler : MonoBehaviour
     {
         state = FlowState.Idle;
 
+        // Use backlog to store the event
+        backlog.WriteEvent(ChatId, currentEvent);
+
         // Show choices queued during the event
         if (pendingChoices != null)
         {
@@ -632,9 +636,6 @@ public class ChatHandler : MonoBehaviour
             pendingChoices = null;
             return;
         }
-
-        // Use backlog to store the event
-        backlog.WriteEvent(ChatId, currentEvent);
 
         // Just clear input if needed
         ClearInput();

@@ -49,7 +49,7 @@ public class HomePageManager : MonoBehaviour
         ApplyWallpaper(item);
 
         // Store a permanent ID
-        PlayerPrefs.SetString(WallpaperKey, item.routeId + ":" + item.itemId);
+        PlayerPrefs.SetString(WallpaperKey, item.FullItemId);
     }
 
     public void ResetWallpaper()

@@ -48,7 +48,9 @@ public class RouteRegistry : MonoBehaviour
         }
         // 2. Attach runtime state
         RouteProgressStorage.Load(progress);
-
+        // 3. Report flowchart problems
+        foreach (string warning in FlowchartValidator.Validate(progress).warnings)
+            Debug.LogWarning(warning);
 
         return progress;
     }
