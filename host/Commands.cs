@@ -140,7 +140,7 @@ public class Commands
         }
     }
 
-    /// <summary>A name, or a /-path ending in it; NAME#k picks the k-th match.</summary>
+    /// <summary>A name, or a /-path of names ending in it; NAME#k picks the k-th match.</summary>
     static GameObject Find(string name)
     {
         if (string.IsNullOrEmpty(name))
@@ -154,10 +154,20 @@ public class Commands
         }
         string[] wanted = name.Split('/');
         return VisibleObjects()
-            .Where(o => o.path.Count >= wanted.Length && o.path.Skip(o.path.Count - wanted.Length).SequenceEqual(wanted))
+            .Where(o => o.path[^1] == wanted[^1] && InOrder(o.path, wanted))
             .Select(o => o.go)
             .Skip(k - 1)
             .FirstOrDefault();
+    }
+
+    /// <summary>The wanted names stand in the path in this order, not necessarily side by side.</summary>
+    static bool InOrder(List<string> path, string[] wanted)
+    {
+        int at = 0;
+        foreach (string name in path)
+            if (at < wanted.Length && name == wanted[at])
+                at++;
+        return at == wanted.Length;
     }
 
     static string Show(string name)

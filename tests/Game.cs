@@ -23,16 +23,48 @@ public class Game
             PlayerPrefs.SetInt("tutorialCompleted", 1);
             PlayerPrefs.SetString("currentRoute", savedRoute);
         }
-        SceneBuilder.Start(Data);
+        Restart();
     }
 
-    public void Restart() => SceneBuilder.Start(Data);
+    /// <summary>A new scene on the same data folder; the player acts once the apps have closed.</summary>
+    public void Restart()
+    {
+        SceneBuilder.Start(Data);
+        Runtime.Run(0.2f);
+    }
 
     public string Do(params string[] lines) => string.Concat(lines.Select(commands.Execute));
 
-    public string Show(string name = null) => commands.Execute(name == null ? "show" : "show " + name);
+    /// <summary>Runs frames until the named object is on screen, at most the given seconds.</summary>
+    public bool WaitFor(string name, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.25f)
+        {
+            if (!Show(name).StartsWith("no visible object"))
+                return true;
+            Runtime.Run(0.25f);
+        }
+        return false;
+    }
+
+    /// <summary>What show prints, each line without its indent.</summary>
+    public string Show(string name = null) => string.Join("\n",
+        commands.Execute(name == null ? "show" : "show " + name).Split('\n').Select(l => l.Trim()));
 
     public static ServerLocator Locator => ServerLocator.Instance;
+
+    /// <summary>Route 1 from its start to Mia's request for the player's photo.</summary>
+    public static readonly string[] Route1ToSelfie =
+    {
+        "click LockScreen", "wait 2", "click Banner", "wait 1", "click Send", "wait 6", "click Banner", "wait 1",
+        "click Send", "wait 2", "click Banner", "wait 2"
+    };
+
+    /// <summary>From the selfie request: the player's photo, then the camera shot, waiting to be sent.</summary>
+    public static readonly string[] Route1Photos =
+    {
+        "click Send", "wait 3", "click CameraButton", "wait 1", "click Shutter"
+    };
 
     /// <summary>Plays the tutorial to its end, as the README's example does.</summary>
     public void PlayTutorial() => Do("click LockScreen", "wait 2", "click Banner", "wait 4", "click Send", "wait 3",

@@ -45,6 +45,7 @@ Anything else? #sp:speaker
 #chat:mia
 #progress:C.Tuesday.dleft
 Tuesday #dayskip:Tuesday
+Good morning, Mia! #sp:mc
 Morning! #sp:speaker #timeskip:30
 -> decision
 

@@ -45,6 +45,9 @@ namespace UnityEngine
         /// <summary>Forgets the scene, so that a new one can be built (a restart).</summary>
         public static void Reset()
         {
+            // Unloading destroys the old scene's objects, so that they compare equal to null.
+            foreach (var root in roots)
+                MarkDestroyed(root);
             roots.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
