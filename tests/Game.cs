@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -52,6 +53,27 @@ public class Game
         commands.Execute(name == null ? "show" : "show " + name).Split('\n').Select(l => l.Trim()));
 
     public static ServerLocator Locator => ServerLocator.Instance;
+
+    /// <summary>Every component of this type on an active object, in scene order.</summary>
+    public static List<T> All<T>()
+    {
+        var found = new List<T>();
+        void Walk(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+                return;
+            found.AddRange(go.GetComponents<T>());
+            foreach (Transform child in go.transform)
+                Walk(child.gameObject);
+        }
+        foreach (var root in Runtime.Roots)
+            Walk(root);
+        return found;
+    }
+
+    /// <summary>Route 2 from its start to its ending, with the chat on screen.</summary>
+    public void PlayRoute2() => Do("click LockScreen", "wait 2", "click Banner", "wait 1", "click Send", "wait 3", "click Send",
+        "wait 1");
 
     /// <summary>Route 1 from its start to Mia's request for the player's photo.</summary>
     public static readonly string[] Route1ToSelfie =

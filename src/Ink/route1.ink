@@ -69,7 +69,8 @@ See you at eight! #sp:speaker
 = epilogue
 #chat:sam
 #noJumpPoint:
-Mia looks happy. #sp:speaker #ending:good
+Mia looks happy. #sp:speaker
+Glad to hear it. #sp:mc #ending:good
 -> END
 
 = bad_end

@@ -15,5 +15,6 @@ lena_1 #ph:speaker
 #chat:lena
 #progress:L2.Goodbye.down
 #endingNode:end
-Take care! #sp:speaker #ending:end
+Take care! #sp:speaker
+You too! #sp:mc #ending:end
 -> END
