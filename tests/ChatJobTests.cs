@@ -44,6 +44,13 @@ public class ChatJobTests
         game.Do("click ChoiceB", "wait 1");
         Assert.Contains("MyMessage\nText \"Give me a second.\"", game.Show("Chat/Messages"));
         Assert.Contains("no visible object", game.Show("Chat/Choices"));
+
+        game.Restart();
+        game.Do("click LockScreen", "click MessengerIcon", "wait 0.3", "click Contact#1", "wait 0.3");
+        string rebuilt = game.Show("Chat/Messages");
+        Assert.Single(Regex.Matches(rebuilt, "Give me a second."));
+        Assert.Single(Regex.Matches(rebuilt, "Ready to pick a reply?"));
+        Assert.True(rebuilt.IndexOf("Give me a second.") < rebuilt.IndexOf("Ready to pick a reply?"), rebuilt);
     }
 
     [Fact]

@@ -75,6 +75,7 @@ public class ProgressJobTests
         game.Do("wait 3", "click HomeButton", "click SMGIcon", "wait 0.5", "click Card_route2/FlowchartButton", "wait 0.5",
             "click Node#2", "wait 0.2");
         Assert.Contains("Name \"Lena\"\nDate \"Unknown\"\nFirstMessage \"Take care!\"", game.Show("JumpPanel"));
+        Assert.Equal("handled by JumpPanel\n", game.Do("drag JumpList"));
 
         game.Do("click JumpPoint", "wait 2", "click MessengerIcon", "wait 0.3", "click Contact#1", "wait 0.3");
         string chat = game.Show("Chat/Messages");
