@@ -33,24 +33,26 @@ public class ChatJobTests
     }
 
     [Fact]
-    public void TheReplyWaitsInTheInputAndTheChosenOneIsPrintedAsThePlayers()
+    public void TheReplyWaitsInTheInputAndTheChosenOneIsPrintedAsThePlayersAndKept()
     {
-        var game = new Game();
-        game.Do("click LockScreen", "wait 2", "click Banner", "wait 4");
-        Assert.Contains("Input \"Got it, thanks!\"", game.Show("Chat/InputBar"));
-        game.Do("click Send", "wait 3");
-        Assert.Contains("MyMessage\nText \"Got it, thanks!\"", game.Show("Chat/Messages"));
-        Assert.Contains("ChoiceB\nLabel \"Not yet\"", game.Show("Chat/Choices"));
-        game.Do("click ChoiceB", "wait 1");
-        Assert.Contains("MyMessage\nText \"Give me a second.\"", game.Show("Chat/Messages"));
+        var game = new Game("route1");
+        game.Do(Game.Route1ToSelfie.Take(4).ToArray());
+        Assert.Contains("Input \"Hi Mia!\"", game.Show("Chat/InputBar"));
+        game.Do(Game.Route1ToSelfie.Skip(4).ToArray());
+        Assert.Contains("MyMessage\nText \"Hi Mia!\"", game.Show("Chat/Messages"));
+        game.Do(Game.Route1Photos);
+        game.Do("click Send", "wait 4");
+        Assert.Contains("ChoiceB\nLabel \"That's all\"", game.Show("Chat/Choices"));
+        game.Do("click ChoiceA", "wait 0.2");
+        Assert.Contains("MyMessage\nText \"Tell me about you.\"\nMessage\nText \"Anything else?\"", game.Show("Chat/Messages"));
         Assert.Contains("no visible object", game.Show("Chat/Choices"));
 
         game.Restart();
         game.Do("click LockScreen", "click MessengerIcon", "wait 0.3", "click Contact#1", "wait 0.3");
         string rebuilt = game.Show("Chat/Messages");
-        Assert.Single(Regex.Matches(rebuilt, "Give me a second."));
-        Assert.Single(Regex.Matches(rebuilt, "Ready to pick a reply?"));
-        Assert.True(rebuilt.IndexOf("Give me a second.") < rebuilt.IndexOf("Ready to pick a reply?"), rebuilt);
+        Assert.Single(Regex.Matches(rebuilt, "Tell me about you"));
+        Assert.Single(Regex.Matches(rebuilt, "Anything else"));
+        Assert.True(rebuilt.IndexOf("Tell me about you") < rebuilt.IndexOf("Anything else"), rebuilt);
     }
 
     [Fact]
