@@ -91,7 +91,7 @@ public class Clock : MonoBehaviour
             if(currentHour > 23) currentHour = 0;
 
             timeDisplay.text = currentHour.ToString().PadLeft(2, '0') + ":" + currentMinute.ToString().PadLeft(2, '0');
-            if (i < 5)
+            if (i <= 5)
             {
                 timeDisplay.fontSize += 1f;
             }

@@ -251,8 +251,9 @@ public class LockScreen : MonoBehaviour
                 hour++;
             }
 
+            // A minute carry and a step's extra hour can both land on midnight, so wrap by a day.
             if (hour > 23)
-                hour = 0;
+                hour -= 24;
 
             LSClock.text = hour.ToString().PadLeft(2, '0') + " : " + minute.ToString().PadLeft(2, '0');
             LSClock.fontSize -= 1;

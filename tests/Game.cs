@@ -36,12 +36,13 @@ public class Game
 
     public string Do(params string[] lines) => string.Concat(lines.Select(commands.Execute));
 
-    /// <summary>Runs frames until the named object is on screen, at most the given seconds.</summary>
-    public bool WaitFor(string name, float seconds)
+    /// <summary>Runs frames until the named object is on screen (showing text, if given), at most the given seconds.</summary>
+    public bool WaitFor(string name, float seconds, string text = "")
     {
         for (float t = 0; t < seconds; t += 0.25f)
         {
-            if (!Show(name).StartsWith("no visible object"))
+            string shown = Show(name);
+            if (!shown.StartsWith("no visible object") && shown.Contains(text))
                 return true;
             Runtime.Run(0.25f);
         }
