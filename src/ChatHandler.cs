@@ -569,6 +569,7 @@ public class ChatHandler : MonoBehaviour
         switch (evt.type)
         {
             case ChatEventType.Text:
+            case ChatEventType.Flag:
                 SpawnText(evt, true);
                 break;
             case ChatEventType.Dayskip:

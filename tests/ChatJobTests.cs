@@ -52,6 +52,7 @@ public class ChatJobTests
         string rebuilt = game.Show("Chat/Messages");
         Assert.Single(Regex.Matches(rebuilt, "Tell me about you"));
         Assert.Single(Regex.Matches(rebuilt, "Anything else"));
+        Assert.Contains("SystemMessage\nText \"Mia pinned your photo.\"", rebuilt);
         Assert.True(rebuilt.IndexOf("Tell me about you") < rebuilt.IndexOf("Anything else"), rebuilt);
     }
 
