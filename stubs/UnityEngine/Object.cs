@@ -35,8 +35,6 @@ namespace UnityEngine
                 Runtime.QueueDestroy(obj);
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Runtime.Instantiate(original, null, false, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             Runtime.Instantiate(original, parent, false, null);
 
@@ -103,8 +101,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)components.OfType<T>().FirstOrDefault();
-
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 

@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> listeners = new();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
 
         /// <summary>Stand-in only: a call wired in the scene.</summary>
@@ -38,7 +37,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
 
         /// <summary>Stand-in only: a call wired in the scene.</summary>
@@ -62,11 +60,7 @@ namespace UnityEngine.EventSystems
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
-    public class PointerEventData
-    {
-        public Vector2 position;
-        public Vector2 delta;
-    }
+    public class PointerEventData { }
 }
 
 namespace UnityEngine.UI
@@ -78,24 +72,16 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform;
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
     }
 
     public class Selectable : MonoBehaviour
     {
-        Image targetImage;
-
         public bool interactable { get; set; } = true;
 
-        public Image image
-        {
-            get => targetImage ?? GetComponent<Image>();
-            set => targetImage = value;
-        }
+        public Image image => GetComponent<Image>();
     }
 
     public class Button : Selectable
@@ -134,8 +120,6 @@ namespace UnityEngine.UI
 
         float current;
 
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
         public SliderEvent onValueChanged { get; } = new();
 
         public float value
@@ -143,11 +127,10 @@ namespace UnityEngine.UI
             get => current;
             set
             {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
-                if (current == clamped)
+                if (current == value)
                     return;
-                current = clamped;
-                onValueChanged.Invoke(clamped);
+                current = value;
+                onValueChanged.Invoke(value);
             }
         }
     }
@@ -191,7 +174,7 @@ namespace UnityEngine.UI
 
 namespace TMPro
 {
-    public class TMP_Text : UnityEngine.UI.MaskableGraphic
+    public class TMP_Text : UnityEngine.UI.Graphic
     {
         public string text { get; set; } = "";
         public float fontSize { get; set; } = 36;
