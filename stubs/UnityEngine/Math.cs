@@ -127,7 +127,6 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int Max(int a, int b) => Math.Max(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static float Abs(float f) => Math.Abs(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
     }

@@ -238,7 +238,7 @@ namespace UnityEngine
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (var c in coroutines)
-                if (c.owner == (Object)owner || ReferenceEquals(c.owner, owner))
+                if (ReferenceEquals(c.owner, owner))
                     c.stopped = true;
         }
 
