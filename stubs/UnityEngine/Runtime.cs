@@ -143,32 +143,42 @@ namespace UnityEngine
             {
                 if (!go.activeInHierarchy)
                     return;
-                if (c.destroyed)
-                    continue;
-                if (!c.awoken)
-                {
-                    c.awoken = true;
-                    Call(c, "Awake");
-                }
-                if (c.enabled && !c.onEnableCalled && !c.destroyed)
-                {
-                    c.onEnableCalled = true;
-                    Call(c, "OnEnable");
-                }
+                if (!c.destroyed)
+                    Wake(c);
             }
             foreach (var child in go.transform.children.ToList())
                 Activate(child.gameObject);
+        }
+
+        /// <summary>Awake once, then OnEnable while the component is enabled on an active object.</summary>
+        static void Wake(Behaviour b)
+        {
+            if (!b.awoken)
+            {
+                b.awoken = true;
+                Call(b, "Awake");
+            }
+            if (b.enabled && !b.onEnableCalled && !b.destroyed && b.gameObject.activeInHierarchy)
+            {
+                b.onEnableCalled = true;
+                Call(b, "OnEnable");
+            }
+        }
+
+        static void Sleep(Behaviour b)
+        {
+            if (b.onEnableCalled)
+            {
+                b.onEnableCalled = false;
+                Call(b, "OnDisable");
+            }
         }
 
         static void Deactivate(GameObject go)
         {
             foreach (var c in go.components.OfType<Behaviour>().ToList())
             {
-                if (c.onEnableCalled)
-                {
-                    c.onEnableCalled = false;
-                    Call(c, "OnDisable");
-                }
+                Sleep(c);
                 if (c is MonoBehaviour m)
                     StopCoroutines(m);
             }
@@ -189,36 +199,17 @@ namespace UnityEngine
         internal static void ComponentAdded(Component c)
         {
             if (c is Behaviour b && c.gameObject.activeInHierarchy && loading == 0)
-            {
-                b.awoken = true;
-                Call(b, "Awake");
-                if (b.enabled && !b.destroyed && c.gameObject.activeInHierarchy)
-                {
-                    b.onEnableCalled = true;
-                    Call(b, "OnEnable");
-                }
-            }
+                Wake(b);
         }
 
         internal static void EnabledChanged(Behaviour b)
         {
             if (!b.gameObject.activeInHierarchy || loading > 0)
                 return;
-            if (b.enabled && !b.onEnableCalled)
-            {
-                if (!b.awoken)
-                {
-                    b.awoken = true;
-                    Call(b, "Awake");
-                }
-                b.onEnableCalled = true;
-                Call(b, "OnEnable");
-            }
-            else if (!b.enabled && b.onEnableCalled)
-            {
-                b.onEnableCalled = false;
-                Call(b, "OnDisable");
-            }
+            if (b.enabled)
+                Wake(b);
+            else
+                Sleep(b);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -315,11 +306,8 @@ namespace UnityEngine
                 }
                 else if (obj is Component c)
                 {
-                    if (c is Behaviour b && b.onEnableCalled)
-                    {
-                        b.onEnableCalled = false;
-                        Call(b, "OnDisable");
-                    }
+                    if (c is Behaviour b)
+                        Sleep(b);
                     if (c is MonoBehaviour m)
                         StopCoroutines(m);
                     c.gameObject.components.Remove(c);
