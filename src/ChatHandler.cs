@@ -374,6 +374,7 @@ public class ChatHandler : MonoBehaviour
 
         if (skipActive && Settings.SkipCameraInput) // skip input text, display it if skip is active
         {
+            chatManager.QueueGalleryUnlock(item);
             StartCoroutine(MCPhotoDelay(evt));
         }
         else
@@ -477,8 +478,10 @@ public class ChatHandler : MonoBehaviour
         if(state == FlowState.Typing)
         {
             StopAllCoroutines();
+            activeMessageCoroutine = null;
+            activePhotoCoroutine = null;
             typingIndicator.SetActive(false);
-            if (currentEvent.type == ChatEventType.Text)
+            if (currentEvent.type == ChatEventType.Text || currentEvent.type == ChatEventType.Flag)
             {
                 PrintText(currentEvent);
             }

@@ -126,4 +126,22 @@ public class ChatRuleTests
         Assert.InRange(clock.GetTime()[0] * 60 + clock.GetTime()[1], 9 * 60 + 15, 9 * 60 + 16);
         Assert.Throws<FormatException>(() => Game.Locator.ChatManager.HandleDaySkip("Friday_morning"));
     }
+
+    [Fact]
+    public void ForwardPrintsAFlagLineAndEachLineOnceAndASkippedShotIsUnlocked()
+    {
+        var game = new Game("route1");
+        game.Do(Game.Route1ToSelfie);
+        game.Do(Game.Route1Photos);
+        game.Do("click Send", "wait 0.7", "click Forward", "wait 0.3");
+        Assert.Contains("Mia pinned your photo.", game.Show("Chat/Messages"));
+        game.Do("click Forward", "click Skip", "wait 1");
+        string chat = game.Show("Chat/Messages");
+        Assert.Equal(chat.IndexOf("Anything else?"), chat.LastIndexOf("Anything else?"));
+
+        var skipped = new Game("route1");
+        skipped.Do(Game.Route1ToSelfie);
+        skipped.Do("click Skip", "wait 3");
+        Assert.Contains("mia_3", Game.Locator.RouteRegistry.GetRouteProgression("route1").unlockedGalleryItems);
+    }
 }
