@@ -61,9 +61,7 @@ public class RouteRegistry : MonoBehaviour
         CurrentRoute = GetRoute(routeId);
         PlayerPrefs.SetString("currentRoute", routeId);
 
-        // The progress is rebuilt here without the patreon flags that BuildAndValidate applies.
-        CurrentRoute.progressData = RouteProgressBuilder.Build(CurrentRoute);
-        RouteProgressStorage.Load(CurrentRoute.progressData);
+        CurrentRoute.progressData = BuildAndValidate(CurrentRoute);
     }
 
     public RouteDefinition GetRoute(string id)

@@ -97,7 +97,7 @@ public class Settings : MonoBehaviour
         RouteProgressStorage.Clear(routeId);
 
         // Rebuild a fresh data copy
-        var freshData = RouteProgressBuilder.Build(route);
+        var freshData = ServerLocator.Instance.RouteRegistry.BuildAndValidate(route);
 
         // Assign back into the SO
         route.progressData = freshData;

@@ -51,7 +51,7 @@ public class ProgressJobTests
     [Fact]
     public void TheFlowchartLaysNodesOutByDirectionWithEdgesAndCoversLockedOnes()
     {
-        var game = new Game();
+        var game = new Game("route1");
         game.Do("click SMGIcon", "wait 0.5", "click Card_route1/FlowchartButton", "wait 0.5");
         var nodes = Game.All<ProgNodeView>().ToDictionary(n => n.NodeId, n => n.RectTransform.anchoredPosition);
         Assert.Equal(new Vector2(0, -100), nodes["A"]);
@@ -63,7 +63,7 @@ public class ProgressJobTests
 
         string chart = game.Show("Flowchart");
         Assert.Equal(5, Regex.Matches(chart, "^Line$", RegexOptions.Multiline).Count);
-        Assert.Equal(6, Regex.Matches(chart, "Cover \\[locked\\]").Count);
+        Assert.Equal(5, Regex.Matches(chart, "Cover \\[locked\\]").Count);
         Assert.Single(Regex.Matches(chart, "PatreonLock\nPatreonText \"Patrons only\""));
     }
 
