@@ -125,6 +125,7 @@ public class Settings : MonoBehaviour
         RouteProgressStorage.Clear(routeId);
         backlog.ClearChatsForCurrentRoute();
         chatManager.ResetCurrentStory();
+        chatManager.StartNewRoute(routeId);
 
         Debug.Log($"[Reset] Route {routeId} reset");
     }

@@ -54,11 +54,15 @@ public class AppJobTests
         Assert.DoesNotContain("\"end\"", File.ReadAllText(Path.Combine(game.Data, "route_progress", "route2.json")));
         Assert.Empty(Game.Locator.RouteRegistry.GetRouteProgression("route2").unlockedEndings);
 
-        // Restarting the current route went home, so the settings are opened again.
-        game.Do("click SettingsIcon", "wait 0.5", "click ResetCurrentButton", "wait 0.5");
-        Assert.Empty(Game.Locator.ChatManager.ActiveChats);
+        // Restarting the current route went home; Lena's route is played again, then reset from the settings.
+        game.Do("click MessengerIcon", "wait 0.2", "click Contact#1", "wait 1", "click Send", "wait 3", "click Send",
+            "wait 1", "click HomeButton", "wait 0.5", "click SettingsIcon", "wait 0.5", "click ResetCurrentButton",
+            "wait 0.5", "click MessengerIcon", "wait 0.2", "click Contact#1", "wait 2");
+        Assert.Equal("Message\nText \"Hi, I'm Lena.\"", game.Show("Chat/Messages#1").Split('\n', 2)[1].Trim());
+        Assert.Empty(Game.Locator.RouteRegistry.GetRouteProgression("route2").unlockedEndings);
+        Assert.Single(File.ReadAllLines(Path.Combine(game.Data, "backlog", "lena.txt")));
 
-        game.Do("click FullResetButton", "wait 0.5");
+        game.Do("click HomeButton", "wait 0.5", "click SettingsIcon", "wait 0.5", "click FullResetButton", "wait 0.5");
         Assert.Equal("route0", Game.Locator.ChatManager.currentActiveRoute);
         Assert.Equal(0, PlayerPrefs.GetInt("tutorialCompleted"));
     }
