@@ -138,7 +138,8 @@ public class ChatManager : MonoBehaviour
         var chatId = GetChatFromCurrentPosition();
         activeChat = GetOrCreateChat(chatId);
 
-        if (repeatChat)
+        // An ended story has no line left to show again.
+        if (repeatChat && (currentStory.canContinue || currentStory.currentChoices.Count > 0))
             RepeatChat();
     }
 
@@ -467,7 +468,7 @@ public class ChatManager : MonoBehaviour
 
                     // Endings are recorded once, when their node is first unlocked.
                     if (node.isEnding)
-                        currentProgress.unlockedEndings.Add(node.nodeId);
+                        currentProgress.unlockedEndings.Add(node.endingId);
                 }
             }
         }

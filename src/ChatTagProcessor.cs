@@ -147,10 +147,9 @@ public class ChatTagProcessor
         EndingDefinition ending = route.GetEnding(endingId);
         if(ending!= null)
             PopupMessage.CreateEnding(ending.image, ending.displayName);
-        if (progression.unlockedEndings.Contains(endingId))
-            return;
-
-        progression.unlockedEndings.Add(endingId);
+        // Saved even when the ending is known, so the ended story state reaches the file.
+        if (!progression.unlockedEndings.Contains(endingId))
+            progression.unlockedEndings.Add(endingId);
         RouteProgressStorage.Save(progression);
     }
 }

@@ -8,24 +8,31 @@ using Xunit;
 public class ProgressJobTests
 {
     [Fact]
-    public void AnEndingShowsItsBannerAndIsListedUnlockedBesideLockedAndPatronOnes()
+    public void AnEndingShowsItsBannerIsListedUnlockedBesideLockedAndPatronOnesAndStaysEnded()
     {
-        var game = new Game("route2");
-        game.Do("click LockScreen", "wait 2", "click Banner", "wait 1", "click Send", "wait 3", "click Send");
+        var game = new Game("route1");
+        game.Do(Game.Route1ToSelfie);
+        game.Do(Game.Route1Photos);
+        game.Do("click Send", "wait 5", "click ChoiceB", "wait 10", "click Send", "wait 12", "click ChoiceA", "wait 3",
+            "click Banner", "wait 1", "click Send");
         Assert.True(game.WaitFor("EndingBanner", 3));
-        Assert.Contains("Name \"Goodbye\"", game.Show("EndingBanner"));
-        Assert.Contains("end", Game.Locator.RouteRegistry.GetRouteProgression("route2").unlockedEndings);
+        Assert.Contains("Name \"Dinner date\"", game.Show("EndingBanner"));
 
-        game.Do("wait 3", "click HomeButton", "click SMGIcon", "wait 0.5", "click Card_route2/EndingsButton", "wait 0.5");
-        Assert.Contains("EndingImage [ending_end]\nEndingName \"Goodbye\"", game.Show("Endings"));
-        game.Do("click Endings/Close", "wait 0.5", "click Card_route1/EndingsButton", "wait 0.5");
+        game.Do("wait 3", "click HomeButton", "click SMGIcon", "wait 0.5", "click Card_route1/EndingsButton", "wait 0.5");
         string route1 = game.Show("Endings");
-        Assert.Equal(2, Regex.Matches(route1, "EndingName \"\\?\\?\\?\"").Count);
+        Assert.Contains("EndingImage [ending_good]\nEndingName \"Dinner date\"", route1);
+        Assert.Single(Regex.Matches(route1, "EndingName \"\\?\\?\\?\""));
         Assert.Contains("EndingName \"Patreon Exclusive\"\nPatreonMark", route1);
 
         Game.Locator.PatreonMode = true;
         game.Do("click Endings/Close", "wait 0.5", "click Card_route1/EndingsButton", "wait 0.5");
-        Assert.Equal(3, Regex.Matches(game.Show("Endings"), "EndingName \"\\?\\?\\?\"").Count);
+        Assert.Equal(2, Regex.Matches(game.Show("Endings"), "EndingName \"\\?\\?\\?\"").Count);
+
+        // After a restart the route stays ended and none of it is played again.
+        game.Restart();
+        game.Do("click LockScreen", "wait 3");
+        Assert.True(Game.Locator.ChatManager.CheckIfStoryEnded("route1"));
+        Assert.Equal(5, File.ReadAllLines(Path.Combine(game.Data, "backlog", "sam.txt")).Length);
     }
 
     [Fact]
@@ -38,7 +45,7 @@ public class ProgressJobTests
 
         game.Restart();
         Assert.Equal("route2", Game.Locator.ChatManager.currentActiveRoute);
-        Assert.Contains("end", Game.Locator.RouteRegistry.GetRouteProgression("route2").unlockedEndings);
+        Assert.Equal(new[] { "end" }, Game.Locator.RouteRegistry.GetRouteProgression("route2").unlockedEndings);
         game.Do("click LockScreen", "click MessengerIcon", "wait 0.3");
         Assert.Contains("LastMessage \"You too!\"", game.Show("Contacts"));
         game.Do("click Contact#1", "wait 0.3");
@@ -46,6 +53,7 @@ public class ProgressJobTests
         Assert.Contains("Text \"Hi, I'm Lena.\"", chat);
         Assert.Contains("MyMessage\nText \"Nice to meet you!\"", chat);
         Assert.Contains("Picture [lena_1.png]", chat);
+        Assert.Contains("Input \"Message\"", game.Show("Chat/InputBar"));
     }
 
     [Fact]

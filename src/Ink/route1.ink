@@ -70,7 +70,8 @@ See you at eight! #sp:speaker
 #chat:sam
 #noJumpPoint:
 Mia looks happy. #sp:speaker
-Glad to hear it. #sp:mc #ending:good
+Glad to hear it. #sp:mc
+Sam sent a heart. #sp:system #ending:good
 -> END
 
 = bad_end
