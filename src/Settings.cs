@@ -119,12 +119,11 @@ public class Settings : MonoBehaviour
     public void ResetCurrrentRoute()
     {
         string routeId = ServerLocator.Instance.RouteRegistry.CurrentRoute.routeId;
-        BacklogManager backlog = ServerLocator.Instance.BacklogManager;
         ChatManager chatManager = ServerLocator.Instance.ChatManager;
 
+        // StartNewRoute clears the chat logs, destroys the old chats and rebuilds progress from
+        // the cleared save.
         RouteProgressStorage.Clear(routeId);
-        backlog.ClearChatsForCurrentRoute();
-        chatManager.ResetCurrentStory();
         chatManager.StartNewRoute(routeId);
 
         Debug.Log($"[Reset] Route {routeId} reset");
