@@ -4,8 +4,8 @@ using System.Linq;
 public static class ProgressGraphUtils
 {
     /// <summary>
-    /// Maps each node to the distinct nodes owning a stitch its jump points reach; nodes with no
-    /// resolvable target get no entry.
+    /// Maps each node to the distinct nodes that the builder found its stitches divert to; nodes
+    /// with no such target get no entry.
     /// </summary>
     public static Dictionary<string, List<string>> BuildOutgoingEdges(RouteProgressData progress)
     {
@@ -13,21 +13,18 @@ public static class ProgressGraphUtils
 
         foreach (var node in progress.nodes.Values)
         {
-            foreach (var jp in node.jumpPoints)
+            if (!progress.nodeEdges.TryGetValue(node.nodeId, out var targets))
+                continue;
+
+            foreach (var targetNode in targets)
             {
-                string targetNode =
-                    FindNodeContainingStitch(progress, jp.stitchPath);
-
-                if (targetNode == null)
-                    continue;
-
                 if (!edges.TryGetValue(node.nodeId, out var list))
                 {
                     list = new();
                     edges[node.nodeId] = list;
                 }
 
-                // Duplicate targets are dropped, so several jump points to one node give one edge.
+                // Duplicate targets are dropped, so each target gives one edge.
                 if (!list.Contains(targetNode))
                     list.Add(targetNode);
             }

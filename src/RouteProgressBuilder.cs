@@ -165,9 +165,11 @@ public static class RouteProgressBuilder
 
                         if (targetName == "END")
                             continue;
-                        // Both must exist in our stitch resolution map
+                        // Both must exist in our stitch resolution map; a "Knot.Stitch" target
+                        // is a path already.
+                        string toPath = targetName;
                         if (stitchNameToPath.TryGetValue(currentKnot, out string fromPath) &&
-                            stitchNameToPath.TryGetValue(targetName, out string toPath))
+                            (stitchGraph.ContainsKey(toPath) || stitchNameToPath.TryGetValue(targetName, out toPath)))
                         {
                             stitchGraph[fromPath].targets.Add(toPath);
                         }

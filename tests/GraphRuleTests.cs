@@ -44,11 +44,14 @@ public class GraphRuleTests
     }
 
     [Fact]
-    public void WithoutTheIgnoreMarkTheDivertAddsItsEdge()
+    public void WithoutTheIgnoreMarkOrWrittenInFullADivertAddsItsEdge()
     {
         var route = Route1();
-        route.inkSourceFile = new TextAsset(route.inkSourceFile.text.Replace("//IGNORE", ""));
-        Assert.Equal(new[] { "D" }, RouteProgressBuilder.Build(route).nodeEdges["bad"]);
+        route.inkSourceFile = new TextAsset(route.inkSourceFile.text.Replace("//IGNORE", "")
+            .Replace("-> sam_intro", "-> route1.sam_intro"));
+        var data = RouteProgressBuilder.Build(route);
+        Assert.Equal(new[] { "D" }, data.nodeEdges["bad"]);
+        Assert.Equal(new[] { "B" }, data.nodeEdges["A"]);
     }
 
     static RouteProgressData Graph(params (string id, FlowDirection dir, string[] to)[] nodes)
@@ -109,8 +112,9 @@ public class GraphRuleTests
         var empty = FlowchartValidator.Validate(new RouteProgressData());
         Assert.False(empty.hasErrors);
 
-        var data = Graph(("A", FlowDirection.Down, new string[0]), ("B", FlowDirection.Down, new string[0]),
-            ("C", FlowDirection.Down, new string[0]));
+        var data = Graph(("A", FlowDirection.Down, new[] { "B" }), ("B", FlowDirection.Down, new[] { "A", "C", "E" }),
+            ("C", FlowDirection.Down, new string[0]), ("E", FlowDirection.Down, new string[0]));
+        data.nodes["E"].jumpPoints.Clear();
         data.visitedStitches.Add("k.A");
         data.visitedStitches.Add("k.hidden");
         data.nodes["B"].jumpPoints.Add(new JumpPointData { stitchPath = "k.A" });
@@ -120,11 +124,15 @@ public class GraphRuleTests
         Assert.True(result.hasErrors);
         Assert.Contains("[Flowchart] Stitch 'k.hidden' is not covered by any progress node.", result.warnings);
         Assert.DoesNotContain(result.warnings, w => w.Contains("'k.A' is not covered"));
-        Assert.Single(result.warnings, w => w.StartsWith("[Flowchart] Cycle detected"));
+        Assert.Contains("[Flowchart] Cycle detected involving node 'A'.", result.warnings);
         Assert.Contains("[Flowchart] Stitch 'k.A' belongs to both 'A' and 'B'.", result.warnings);
         Assert.Contains("[Flowchart] Stitch 'k.A' belongs to both 'A' and 'C'.", result.warnings);
-        // B branches to A and to itself; both declare jump points, so the branch is not reported.
-        Assert.DoesNotContain(result.warnings, w => w.Contains("Branch from"));
+        // B branches to A, C and E; only E declares no jump point.
+        Assert.Single(result.warnings, w => w.Contains("Branch from"));
+        Assert.Contains("[Flowchart] Branch from 'B' leads to 'E' but no progress node was declared after branching.", result.warnings);
+
+        // The diverts of a story without loops make no cycle.
+        Assert.False(FlowchartValidator.Validate(RouteProgressBuilder.Build(Route1())).hasErrors);
     }
 
     [Fact]
