@@ -19,7 +19,8 @@ public class AppAnimation : MonoBehaviour {
             toggle.SetIsOnWithoutNotify(true);
         }
         // Coroutines need an active GameObject, so this works only for active windows, including
-        // hidden ones.
+        // hidden ones. A shrink still running is stopped so it cannot close the window again.
+        StopAllCoroutines();
         StartCoroutine(EnableAnimationC());
     }
 
@@ -63,15 +64,17 @@ public class AppAnimation : MonoBehaviour {
     }
 
     public void ToggleOffWithCallback() {
+        // Kept before DisableAnimation, which drops the pending callback.
+        AppAnimation callbackMenu = menuToCallBack;
         if (!toggle.isOn) {
             DisableAnimation();
         }
 
-        if (menuToCallBack == null) {
+        if (callbackMenu == null) {
             toggle.isOn = false;
         } else {
             // The callback menu must carry a Toggle; turning it on raises its change event.
-            menuToCallBack.GetComponent<Toggle>().isOn = true;
+            callbackMenu.GetComponent<Toggle>().isOn = true;
         }
 
         // The callback fires at most once.

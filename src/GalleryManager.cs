@@ -34,9 +34,9 @@ public class GalleryManager : MonoBehaviour
             return;
         }
 
-        // Unlocks always go into the current route's progress, not into the route named by
-        // item.routeId.
-        var route = ServerLocator.Instance.RouteRegistry.GetCurrentRouteProgression();
+        // Unlocks go into the progress of the route named by item.routeId, where the galleries
+        // look for them.
+        var route = ServerLocator.Instance.RouteRegistry.GetRouteProgression(item.routeId);
 
         // A HashSet add returns false for a duplicate, so an item is saved and spawned only once.
         bool newlyUnlocked = route.unlockedGalleryItems.Add(item.FullItemId);

@@ -27,6 +27,11 @@ public class AppJobTests
         string route1 = game.Show("RouteGalleryGrid");
         Assert.Equal(3, route1.Split("Image [locked]").Length - 1);
         Assert.Contains("Image [patreon_locked]", route1);
+
+        // An item is unlocked in its own route, whichever route is current.
+        Game.Locator.GalleryManager.UnlockGalleryItem(Game.Locator.GalleryManager.GetItem("mia_1"));
+        game.Do("click RouteGallery/Close", "wait 0.5", "click Card_route1/GalleryButton", "wait 0.5");
+        Assert.Contains("Image [mia_1.png]", game.Show("RouteGalleryGrid"));
     }
 
     [Fact]
@@ -92,6 +97,18 @@ public class AppJobTests
         game.Do("click LockScreen", "click GalleryIcon", "wait 0.5");
         Assert.Contains("Gallery (on)", game.Show("Canvas"));
         game.Do("click Gallery", "wait 0.5");
+        Assert.DoesNotContain("Gallery (", game.Show("Canvas"));
+
+        // A window closed with a callback opens the menu that asked for it.
+        game.Do("click SettingsIcon", "click GalleryIcon", "wait 0.5");
+        var apps = Game.All<AppAnimation>();
+        game.Do("click Settings", "wait 0.5");
+        var gallery = apps.Single(a => a.name == "Gallery");
+        gallery.CallbackFromMenu(apps.Single(a => a.name == "Settings"));
+        gallery.GetComponent<Toggle>().SetIsOnWithoutNotify(false);
+        gallery.ToggleOffWithCallback();
+        game.Do("wait 0.5");
+        Assert.Contains("Settings (on)", game.Show("Canvas"));
         Assert.DoesNotContain("Gallery (", game.Show("Canvas"));
         game.Do("click CameraIcon", "click MessengerIcon", "wait 0.2", "click Contact#1", "wait 0.5", "click HomeButton", "wait 0.5");
         Assert.DoesNotContain("Camera (", game.Show("Canvas"));
