@@ -27,7 +27,8 @@ public static class RouteProgressService
 
     public static bool IsEndingUnlocked(string routeId, string nodeId)
     {
-        // True for any node that is an ending, whether or not it has been reached.
-        return ServerLocator.Instance.RouteRegistry.GetRoute(routeId).progressData.nodes.TryGetValue(nodeId, out var node) && node.isEnding;
+        // True for an ending node whose ending has been reached.
+        var progress = ServerLocator.Instance.RouteRegistry.GetRoute(routeId).progressData;
+        return progress.nodes.TryGetValue(nodeId, out var node) && node.isEnding && progress.unlockedEndings.Contains(node.endingId);
     }
 }

@@ -23,6 +23,8 @@ public class ProgressJobTests
         Assert.Contains("EndingImage [ending_good]\nEndingName \"Dinner date\"", route1);
         Assert.Single(Regex.Matches(route1, "EndingName \"\\?\\?\\?\""));
         Assert.Contains("EndingName \"Patreon Exclusive\"\nPatreonMark", route1);
+        Assert.True(RouteProgressService.IsEndingUnlocked("route1", "good"));
+        Assert.False(RouteProgressService.IsEndingUnlocked("route1", "bad"));
 
         Game.Locator.PatreonMode = true;
         game.Do("click Endings/Close", "wait 0.5", "click Card_route1/EndingsButton", "wait 0.5");
