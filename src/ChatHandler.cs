@@ -601,7 +601,7 @@ public class ChatHandler : MonoBehaviour
     {
         Transform prefab = (evt.speaker == ChatSpeaker.MC)? mcPhotoPrefab : photoPrefab;
         
-        var item = gallery.GetItem(evt.content);
+        var item = gallery.GetItem(evt.content.Trim());
         if (item == null)
         {
             Debug.LogError("Missing gallery item " + evt.content);

@@ -17,7 +17,7 @@ public class ChatRuleTests
         File.WriteAllLines(path, new[]
         {
             "Text|Contact|Hello there", "garbage", "Text|Nobody|Who?", "Bogus|MC|What?", "Text|MC|Hi|again",
-            "Photo|Contact|lena_1", "Text|MC|Last words"
+            "Photo|Contact|lena_1", "Photo|Contact| lena_1", "Text|MC|Last words"
         });
         game.Restart();
         game.Do("click LockScreen", "click MessengerIcon", "wait 0.2");
@@ -25,7 +25,7 @@ public class ChatRuleTests
         game.Do("click Contact#1", "wait 0.2");
         string chat = game.Show("Chat/Messages");
         Assert.Equal(new[] { "Last words", "Hello there" }, chat.Split('\n').Where(l => l.StartsWith("Text")).Select(l => l[6..^1]));
-        Assert.Contains("Picture [lena_1.png]", chat);
+        Assert.Equal(2, chat.Split("Picture [lena_1.png]").Length - 1);
 
         File.WriteAllLines(path, Enumerable.Range(0, 100).Select(i => $"Text|Contact|line {i}"));
         var lines = Game.Locator.BacklogManager.CaptureBacklogSnapshot().Single(s => s.chatId == "lena").lines;
