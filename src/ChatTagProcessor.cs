@@ -113,7 +113,9 @@ public class ChatTagProcessor
                 break;
 
             case "flagSet": // '#flagSet:hex' means set the color of the textbox
-                ColorUtility.TryParseHtmlString("#"+value, out Color newColor);
+                // A colour that does not parse is reported; the line still plays, in a clear box.
+                if (!ColorUtility.TryParseHtmlString("#"+value, out Color newColor))
+                    Debug.LogError("Wrong flag color tag: " + value);
 
                 var newFlagEvent = ChatEvent.Flag(chat.ChatId, line, newColor);
                 chat.Execute(newFlagEvent, story);

@@ -60,6 +60,7 @@ public class LockScreen : MonoBehaviour
                 int minute = currentRollingTimeTarget % 100;
 
                 clock.SetTime(hour, minute);
+                currentRollingTimeTarget = 0;
             }
         }
         

@@ -43,7 +43,15 @@ public static class RouteProgressStorage
         if (!File.Exists(path)) return;
 
         string json = File.ReadAllText(path);
-        var save = JsonUtility.FromJson<RouteProgressSave>(json);
+        RouteProgressSave save;
+        try
+        {
+            save = JsonUtility.FromJson<RouteProgressSave>(json);
+        }
+        catch (System.Exception)
+        {
+            save = null;
+        }
 
         if (save == null)
         {
