@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 
 public static class ProgressGraphUtils
 {
@@ -31,20 +30,5 @@ public static class ProgressGraphUtils
         }
 
         return edges;
-    }
-
-    /// <summary>
-    /// Returns the first node that has a jump point with this exact stitch path, or null; a node
-    /// can match its own stitch.
-    /// </summary>
-    private static string FindNodeContainingStitch(RouteProgressData progress, string stitch)
-    {
-        foreach (var node in progress.nodes.Values)
-        {
-            if (node.jumpPoints.Any(j => j.stitchPath == stitch))
-                return node.nodeId;
-        }
-
-        return null;
     }
 }
