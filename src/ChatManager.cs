@@ -315,7 +315,6 @@ public class ChatManager : MonoBehaviour
     /// </summary>
     public void HandleDaySkip(string value, bool goHome = false)
     {
-        int time = 0;
         if (value.Contains("_"))
         {
             string[] dayString = value.Split("_");
@@ -323,7 +322,7 @@ public class ChatManager : MonoBehaviour
         }
         else
         {
-            SetDaySkip(value, time, goHome);
+            SetDaySkip(value, 0, goHome);
         }
     }
     void SetDaySkip(string day = "Sunday", int setTime = 0, bool goHome = false)

@@ -77,9 +77,8 @@ public class ContactsPanel : MonoBehaviour
 
     private void PushInvisibleChats()
     {
-        foreach (var (_,contact) in contacts)
+        foreach (var (_, ui) in contacts)
         {
-            var ui = contact;
             if (!ui.visible)
                 ui.transform.SetAsLastSibling();
         }

@@ -194,19 +194,16 @@ public static class FlowchartLayoutBuilder
             }
             occupied[key] = nodeId;
 
-            var n = progress.nodes[nodeId];
             layout.nodes[nodeId] = new FlowchartNodeLayout
             {
                 nodeId = nodeId,
                 depth = depth,
                 lane = lane,
-                isEnding = n.isEnding
+                isEnding = progress.nodes[nodeId].isEnding
             };
 
             if (outgoing.TryGetValue(nodeId, out var children) && children.Count > 0)
             {
-                int childCount = children.Count;
-
                 foreach (var child in children)
                 {
                     var childNode = progress.nodes[child];

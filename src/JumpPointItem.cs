@@ -24,8 +24,7 @@ public class JumpPointItem : MonoBehaviour
         Name.text = CapitalizeFirstLetter(data.chatId);
         Date.text = data.timeLabel;
 
-        string FixedMessage = ChatHandler.FixRedactedUnityProblemsWithText(data.firstMessage);
-        FirstMessage.text = FixedMessage;
+        FirstMessage.text = ChatHandler.FixRedactedUnityProblemsWithText(data.firstMessage);
         backgroundImage.color = NodeColor;
 
         // Patreon-locked entries return before the listener step, so they stay without the handler

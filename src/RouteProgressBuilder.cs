@@ -185,8 +185,7 @@ public static class RouteProgressBuilder
         {
             if (!string.IsNullOrEmpty(kvp.Value.progressNodeId))
             {
-                string nodeId = kvp.Value.progressNodeId;
-                DFSAssign(kvp.Key, nodeId);
+                DFSAssign(kvp.Key, kvp.Value.progressNodeId);
             }
         }
 
@@ -282,19 +281,18 @@ public static class RouteProgressBuilder
         }
 
         // --- 2) Simulate reading ALL text from this stitch (ignoring choices) ---
-        Story test = story;
-        // test is the same Story object as story, not a copy. The tag lookups that follow in Build
-        // pass explicit paths.
-        test.ChoosePathString(stitch, true);
+        // This moves the Story that Build goes on using; the tag lookups that follow there pass
+        // explicit paths.
+        story.ChoosePathString(stitch, true);
 
         bool foundMessage = false;
         int safety = 0;
 
-        while (test.canContinue)
+        while (story.canContinue)
         {
-            string line = test.Continue().Trim();
+            string line = story.Continue().Trim();
 
-            foreach (var tag in test.currentTags)
+            foreach (var tag in story.currentTags)
             {
                 // A later dayskip line overwrites an earlier one until the first message is found.
                 if(tag.StartsWith("dayskip:"))

@@ -114,7 +114,7 @@ public class SMGManager : MonoBehaviour
             var items = ServerLocator.Instance.GalleryRegistry.GetItemsForRoute(card.routeId);
 
             totalItems += items.Count();
-            unlockedItems += items.Count(i => progress.unlockedGalleryItems.Contains(i.FullItemId)); ;
+            unlockedItems += items.Count(i => progress.unlockedGalleryItems.Contains(i.FullItemId));
 
             // A route with no gallery items shows "0/0" at 0 instead of dividing by zero.
             float percent = totalItems > 0

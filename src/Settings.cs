@@ -96,11 +96,8 @@ public class Settings : MonoBehaviour
         RouteDefinition route = ServerLocator.Instance.RouteRegistry.GetRoute(routeId);
         RouteProgressStorage.Clear(routeId);
 
-        // Rebuild a fresh data copy
-        var freshData = ServerLocator.Instance.RouteRegistry.BuildAndValidate(route);
-
-        // Assign back into the SO
-        route.progressData = freshData;
+        // Rebuild a fresh data copy and assign it back into the SO
+        route.progressData = ServerLocator.Instance.RouteRegistry.BuildAndValidate(route);
 
 
         ServerLocator.Instance.BacklogManager.ClearLogsForRoute(route);
@@ -119,12 +116,11 @@ public class Settings : MonoBehaviour
     public void ResetCurrrentRoute()
     {
         string routeId = ServerLocator.Instance.RouteRegistry.CurrentRoute.routeId;
-        ChatManager chatManager = ServerLocator.Instance.ChatManager;
 
         // StartNewRoute clears the chat logs, destroys the old chats and rebuilds progress from
         // the cleared save.
         RouteProgressStorage.Clear(routeId);
-        chatManager.StartNewRoute(routeId);
+        ServerLocator.Instance.ChatManager.StartNewRoute(routeId);
 
         Debug.Log($"[Reset] Route {routeId} reset");
     }
