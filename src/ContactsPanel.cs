@@ -55,10 +55,10 @@ public class ContactsPanel : MonoBehaviour
         });
     }
 
-    public void UpdateLastMessage(string contactId, string message)
+    public void UpdateLastMessage(string chatId, string message)
     {
-        // Looked up by chat id; ids not in this route are ignored.
-        if (!contactsByChatId.TryGetValue(contactId, out var ui))
+        // Chat ids not in this route are ignored.
+        if (!contactsByChatId.TryGetValue(chatId, out var ui))
             return;
 
         ui.SetLastMessage(message);

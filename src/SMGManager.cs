@@ -154,7 +154,7 @@ public class SMGManager : MonoBehaviour
         float xSpacing = 100;
         float ySpacing = 100f;
         float yOffset = 100;
-        var nodesD = new Dictionary<string, ProgNodeView>();
+        var nodeViews = new Dictionary<string, ProgNodeView>();
 
         // Each node sits on a grid of 100 units: lane 2, depth 3 gives (200, -400), since depth
         // grows downward and the first row starts 100 below the top.
@@ -169,19 +169,19 @@ public class SMGManager : MonoBehaviour
             );
 
             view.RectTransform.anchoredPosition = pos;
-            nodesD[node.nodeId] = view;
+            nodeViews[node.nodeId] = view;
         }
 
         // The container is sized after all nodes are placed, because the size is measured from
         // their final positions.
-        FitContainerToNodes((progNodeContainer.GetComponent<RectTransform>()), nodesD );
+        FitContainerToNodes((progNodeContainer.GetComponent<RectTransform>()), nodeViews );
 
         // Edges are drawn only when both ends have a spawned view and a layout entry; other edges
         // are skipped silently.
         foreach (var edge in layout.edges)
         {
-            if (!nodesD.TryGetValue(edge.fromNodeId, out var fromView) ||
-                !nodesD.TryGetValue(edge.toNodeId, out var toView))
+            if (!nodeViews.TryGetValue(edge.fromNodeId, out var fromView) ||
+                !nodeViews.TryGetValue(edge.toNodeId, out var toView))
                 continue;
 
 
@@ -226,9 +226,9 @@ public class SMGManager : MonoBehaviour
     /// Sets the container size to the nodes' horizontal span plus padding, and to the distance from
     /// the top down to the lowest node bottom plus padding.
     /// </summary>
-    public static void FitContainerToNodes(RectTransform container,Dictionary<string, ProgNodeView> nodesD,float padding = 200f)
+    public static void FitContainerToNodes(RectTransform container,Dictionary<string, ProgNodeView> nodeViews,float padding = 200f)
     {
-        if (nodesD.Count == 0)
+        if (nodeViews.Count == 0)
             return;
 
         // minY starts at 0 rather than the first node, so height is always measured from the
@@ -237,7 +237,7 @@ public class SMGManager : MonoBehaviour
         float minX = float.MaxValue;
         float maxX = float.MinValue;
 
-        foreach (var node in nodesD.Values)
+        foreach (var node in nodeViews.Values)
         {
             var rt = node.RectTransform;
 
