@@ -43,7 +43,7 @@ public static class RouteProgressBuilder
             routeId = route.routeId
         };
 
-        // Step 1: Parse all stitches
+        // Parse all stitches
         Dictionary<string, RuntimeStitch> stitchGraph = new(); // fullPath -> info
         Dictionary<string, string> stitchToNode = new(); // fullPath -> node
         // Helper: DFS unlock assignment
@@ -180,7 +180,7 @@ public static class RouteProgressBuilder
 
         }
 
-        // Step 3: Resolve node assignment (explicit and inherited)
+        // Resolve node assignment (explicit and inherited)
         foreach (var kvp in stitchGraph)
         {
             if (!string.IsNullOrEmpty(kvp.Value.progressNodeId))
@@ -189,7 +189,7 @@ public static class RouteProgressBuilder
             }
         }
 
-        // Step 5: Build node edges based on jumps
+        // Build node edges based on jumps
         foreach (var info in stitchGraph.Values)
         {
             string originNode;
@@ -208,7 +208,7 @@ public static class RouteProgressBuilder
             }
         }
 
-        // Step 6: Assign jump points and ending nodes
+        // Assign jump points and ending nodes
         foreach (string stitch in InkInspector.GetAllStitches(story))
         {
             if (!stitchToNode.TryGetValue(stitch, out string nodeId))
@@ -265,7 +265,7 @@ public static class RouteProgressBuilder
         JumpPointData jp = new();
         jp.stitchPath = stitch;
 
-        // --- 1) Read tags for chatId ---
+        // Read tags for chatId
         foreach (var tag in sTags)
         {
             var parts = tag.Split(':');
@@ -280,7 +280,7 @@ public static class RouteProgressBuilder
             }
         }
 
-        // --- 2) Simulate reading ALL text from this stitch (ignoring choices) ---
+        // Simulate reading ALL text from this stitch (ignoring choices)
         // This moves the Story that Build goes on using; the tag lookups that follow there pass
         // explicit paths.
         story.ChoosePathString(stitch, true);
